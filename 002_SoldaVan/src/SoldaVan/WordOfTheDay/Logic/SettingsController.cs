@@ -1,0 +1,47 @@
+using System;
+using System.Linq;
+using System.IO.IsolatedStorage;
+
+namespace SoldaVan.WordOfTheDay.Logic
+{
+    public static class SettingsController
+    {
+        #region Private Methods
+
+        #region Settings
+        /// <summary>
+        /// Returns an empty string both for a missing key and for a key holding something other
+        /// than a string.
+        /// </summary>
+        private static String GetSetting(String key)
+        {
+            String value = String.Empty;
+
+            if (IsolatedStorageSettings.ApplicationSettings.TryGetValue<String>(key, out value))
+            {
+                return value;
+            }
+            else
+            {
+                return String.Empty;
+            }
+        }
+
+        private static void PutSetting(String key, String value)
+        {
+            // Stored values are trimmed, so one read back can differ from the one written.
+            if (IsolatedStorageSettings.ApplicationSettings.Contains(key))
+                IsolatedStorageSettings.ApplicationSettings[key] = value.Trim();
+            else
+                IsolatedStorageSettings.ApplicationSettings.Add(key, value.Trim());
+
+            // Saving after every write persists each change at once, at the cost of a write per
+            // call.
+            IsolatedStorageSettings.ApplicationSettings.Save();
+        }
+        #endregion
+
+        #endregion
+
+    }
+}
