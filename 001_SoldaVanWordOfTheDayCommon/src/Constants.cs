@@ -67,5 +67,23 @@ namespace SoldaVan.WordOfTheDay.Common
         public const string APP_SET_PN_DEVICE_ID = "WOTD_PN_DeviceID";
         public const string APP_SET_PN_ALLOWED = "WOTD_PN_Allowed";
         public const string APP_SET_PN_REGISTERED = "WOTD_PN_Registered";
+        public const string APP_SET_SERVER_ADDRESS = "WOTD_ServerAddress";
+
+        /// <summary>
+        /// Where words and subscriptions go while no server address is saved.
+        /// </summary>
+        public const string SERVER_ADDRESS_DEFAULT = @"http://wotd.example";
+
+        /// <summary>
+        /// A shake is SHAKE_JOLTS readings in a row, each at most SHAKE_GAP_MILLISECONDS after the
+        /// one before, whose change from the reading before passes SHAKE_THRESHOLD (in g).
+        /// </summary>
+        public const double SHAKE_THRESHOLD = 1.0;
+        public const int SHAKE_JOLTS = 3;
+        public const int SHAKE_GAP_MILLISECONDS = 200;
+
+        public const string FB_APP_ID = "000000000000000";
+        public const string FB_LOGIN_SUCCESS = @"https://www.facebook.com/connect/login_success.html";
+        public const string URI_MAIN_PAGE_FB_TOKEN = @"/WordOfTheDay;component/MainPage.xaml?FB_access_token={0}";
     }
 }

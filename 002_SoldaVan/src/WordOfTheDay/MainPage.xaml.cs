@@ -8,8 +8,6 @@ using System.Net;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using System.Windows.Media.Animation;
-using System.Windows.Controls.Primitives;
 using System.Reflection;
 
 using Microsoft.Devices;
@@ -17,7 +15,6 @@ using Microsoft.Phone.Controls;
 using Microsoft.Phone.Notification;
 using Microsoft.Phone.Shell;
 using Microsoft.Phone.Tasks;
-using Microsoft.Xna.Framework.GamerServices;
 
 using Facebook;
 
