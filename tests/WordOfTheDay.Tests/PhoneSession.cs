@@ -56,6 +56,14 @@ namespace WordOfTheDay.Tests
             return Screen.ToString().Substring(start);
         }
 
+        // The last screen of what was printed shows the day and its word.
+        public static void AssertShows(string output, DateTime day)
+        {
+            string screen = output.Substring(output.LastIndexOf("== "));
+            Assert.Contains("dpkDisplayDate: " + day.ToString("yyyy-MM-dd"), screen);
+            Assert.Contains("txblWord: " + Words.For(day).Word + "\n", screen.Replace("\r", "") + "\n");
+        }
+
         public void Dispose()
         {
             Device.Close();

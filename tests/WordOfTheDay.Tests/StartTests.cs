@@ -15,6 +15,7 @@ namespace WordOfTheDay.Tests
                 Assert.Contains("dpkDisplayDate: " + DateTime.Now.ToString("yyyy-MM-dd"), screen);
                 Assert.Contains("[appbar] previous, today (disabled), save, next (disabled)", screen);
                 Assert.Contains("[tile] Word of the day, count 0", screen);
+                PhoneSession.AssertShows(screen, DateTime.Now);
             }
         }
     }

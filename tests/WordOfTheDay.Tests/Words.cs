@@ -16,5 +16,6 @@ namespace WordOfTheDay.Tests
         {
             return mWords[(date.Date - new DateTime(1999, 5, 3)).Days % mWords.Count];
         }
+
     }
 }

@@ -19,6 +19,7 @@ using Microsoft.Phone.Tasks;
 using Facebook;
 
 using WordOfTheDay.ViewModel;
+using SoldaVan.WordOfTheDay.Logic;
 
 namespace WordOfTheDay
 {
@@ -201,11 +202,13 @@ namespace WordOfTheDay
 
         private void DatePicker_ValueChanged(object sender, DateTimeValueChangedEventArgs e)
         {
-            // Dates after today are ignored. This handler only assigns the date; it does not
-            // reload the content.
-            if (e.NewDateTime.Value.Date <= DateTime.Now.Date)
+            // Dates after today are ignored, and so is the day shown, which LoadContent sets on
+            // the picker itself. Another day is loaded like the other navigation does.
+            if (e.NewDateTime.Value.Date <= DateTime.Now.Date && e.NewDateTime.Value.Date != DisplayDate.Date)
             {
                 DisplayDate = e.NewDateTime.Value;
+                IsWordPostedToFB = false;
+                LoadContent();
             }
         }
 
@@ -481,7 +484,7 @@ namespace WordOfTheDay
                     // Sends the UTC offset packed as hours * 100 + minutes. UTC+5:30 becomes 530
                     // and UTC-3:30 becomes -330, because both parts carry the sign. Offsets that
                     // are not whole hours therefore keep their minutes.
-                    w.DownloadStringAsync(new Uri(string.Format("http://wotd.example/subscribe.php?DeviceId={0}&ChannelURI={1}&Timezone={2}&AppVersion={3}", _deviceId, _devicePushChannel.ChannelUri.ToString(), TimeZoneInfo.Local.GetUtcOffset(DateTime.Now).Hours * 100 + TimeZoneInfo.Local.GetUtcOffset(DateTime.Now).Minutes, clientVersion)));
+                    w.DownloadStringAsync(new Uri(string.Format(SettingsController.GetServerAddress() + "/subscribe.php?DeviceId={0}&ChannelURI={1}&Timezone={2}&AppVersion={3}", _deviceId, _devicePushChannel.ChannelUri.ToString(), TimeZoneInfo.Local.GetUtcOffset(DateTime.Now).Hours * 100 + TimeZoneInfo.Local.GetUtcOffset(DateTime.Now).Minutes, clientVersion)));
                 }
                 catch
                 {

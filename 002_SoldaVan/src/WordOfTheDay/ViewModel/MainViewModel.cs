@@ -393,7 +393,7 @@ namespace WordOfTheDay.ViewModel
                 {
                     // The file keeps the name of the last URL segment, so two URLs ending in the
                     // same file name share one cached file.
-                    string stream_path = System.IO.Path.Combine("cache", System.IO.Path.GetFileName(mCurrentWord.AudioFileURL));
+                    string stream_path = System.IO.Path.Combine("audio", System.IO.Path.GetFileName(mCurrentWord.AudioFileURL));
 
                     using (IsolatedStorageFile file = IsolatedStorageFile.GetUserStoreForApplication())
                     {
@@ -405,13 +405,9 @@ namespace WordOfTheDay.ViewModel
                         {
                             using (IsolatedStorageFileStream audio_file_stream = new IsolatedStorageFileStream(stream_path, FileMode.Create, file))
                             {
-                                // This relies on e.Result reporting its Length, and the whole file
-                                // is held in memory at once.
-                                byte[] buffer = new byte[e.Result.Length];
-
-                                int length_written = e.Result.Read(buffer, 0, buffer.Length);
-
-                                audio_file_stream.Write(buffer, 0, buffer.Length);
+                                // A streamed response need not know its length, so it is copied
+                                // through until it ends.
+                                e.Result.CopyTo(audio_file_stream);
                                 audio_file_stream.Flush();
                             }
                         }
@@ -495,14 +491,14 @@ namespace WordOfTheDay.ViewModel
             try
             {
                 // Prepare URI
-                string uri = string.Format("http://wotd.example/caching.php?year={0}&month={1}&day={2}",
+                string uri = string.Format(SettingsController.GetServerAddress() + "/caching.php?year={0}&month={1}&day={2}",
                     displayDate.Year, displayDate.Month, displayDate.Day);
 
                 // Start loading process
                 System.Net.WebClient webClient = new System.Net.WebClient();
                 webClient.DownloadStringCompleted += HttpJSONContentCompleted;
                 // The result arrives in HttpJSONContentCompleted, which turns the progress bar off
-                // in every branch except an empty result.
+                // in every branch.
                 webClient.DownloadStringAsync(new Uri(uri));
             }
             catch
@@ -526,8 +522,9 @@ namespace WordOfTheDay.ViewModel
                     if (string.IsNullOrEmpty(result))
                     {
                         Word = "Error! Content retrieval failed, please check internet connection.";
-                        // This return leaves the progress bar running, since the final reset is
-                        // skipped.
+                        // The final reset is skipped by this return, so the progress bar is turned
+                        // off here.
+                        IsProgressBarIndeterminate = false;
                         return;
                     }
 

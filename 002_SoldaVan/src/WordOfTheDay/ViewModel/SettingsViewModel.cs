@@ -1,4 +1,5 @@
 using GalaSoft.MvvmLight;
+using SoldaVan.WordOfTheDay.Logic;
 
 /* This view model section keeps the viewmodel (enities) for each of the relevant
  * screens(view/xaml) in the app */
@@ -54,10 +55,12 @@ namespace WordOfTheDay.ViewModel
 
         public void LoadPageData()
         {
+            ServerAddress = SettingsController.GetServerAddress();
         }
 
         public void SavePageData()
         {
+            SettingsController.SetServerAddress(ServerAddress);
         }
     }
 }

@@ -1,11 +1,29 @@
 using System;
 using System.Linq;
 using System.IO.IsolatedStorage;
+using SoldaVan.WordOfTheDay.Common;
 
 namespace SoldaVan.WordOfTheDay.Logic
 {
     public static class SettingsController
     {
+        #region Public Methods
+
+        /// <summary>
+        /// The server that words and subscriptions go to; the default one while none is saved.
+        /// </summary>
+        public static String GetServerAddress()
+        {
+            String address = GetSetting(Constants.APP_SET_SERVER_ADDRESS);
+            return String.IsNullOrEmpty(address) ? Constants.SERVER_ADDRESS_DEFAULT : address;
+        }
+
+        public static void SetServerAddress(String address)
+        {
+            PutSetting(Constants.APP_SET_SERVER_ADDRESS, address);
+        }
+        #endregion
+
         #region Private Methods
 
         #region Settings
