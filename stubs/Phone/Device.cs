@@ -146,6 +146,7 @@ namespace Phone
             IsolatedStorageSettings.Forget();
             HttpNotificationChannel.Opened.Clear();
             LicenseInformation.Trial = true;
+            Facebook.FacebookClient.SignInDenied = false;
         }
 
         internal void Post(Action action)

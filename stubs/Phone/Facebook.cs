@@ -48,13 +48,15 @@ namespace Facebook
 
         public event EventHandler<FacebookApiEventArgs> PostCompleted;
 
+        // The user refuses the sign-in; only a test's own call sets it.
+        internal static bool SignInDenied { get; set; }
+
         // The dialog signs the user in at once: the URL is already the redirect with the token.
         public Uri GetLoginUrl(object parameters)
         {
-            var values = (IDictionary<string, object>)parameters;
-            string redirect = (string)values["redirect_uri"];
-            if (!values.ContainsKey("client_id"))
-                return new Uri(redirect + "?error=invalid_request&error_description=" + Uri.EscapeDataString("Missing client_id"));
+            string redirect = (string)((IDictionary<string, object>)parameters)["redirect_uri"];
+            if (SignInDenied)
+                return new Uri(redirect + "?error=access_denied&error_description=" + Uri.EscapeDataString("The user denied the request."));
             return new Uri(redirect + "#access_token=" + Guid.NewGuid().ToString("N") + "&expires_in=3600");
         }
 

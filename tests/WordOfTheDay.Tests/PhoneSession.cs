@@ -56,10 +56,16 @@ namespace WordOfTheDay.Tests
             return Screen.ToString().Substring(start);
         }
 
+        // The screen printed last.
+        public static string Last(string output)
+        {
+            return output.Substring(output.LastIndexOf("== "));
+        }
+
         // The last screen of what was printed shows the day and its word.
         public static void AssertShows(string output, DateTime day)
         {
-            string screen = output.Substring(output.LastIndexOf("== "));
+            string screen = Last(output);
             Assert.Contains("dpkDisplayDate: " + day.ToString("yyyy-MM-dd"), screen);
             Assert.Contains("txblWord: " + Words.For(day).Word + "\n", screen.Replace("\r", "") + "\n");
         }

@@ -61,8 +61,8 @@ namespace WordOfTheDay.ViewModel
         public void RetrieveFavorites()
         {
             // Replaces the list with a new, word-sorted collection from storage, which is never
-            // null.
-            mFavorites = GeneralController.RetrieveFavorites();
+            // null; the property tells the bound list.
+            Favorites = GeneralController.RetrieveFavorites();
         }
 
         public void DeteleFavorite(object favorite)
