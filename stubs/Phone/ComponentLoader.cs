@@ -15,7 +15,7 @@ using System.Xml.Linq;
 
 namespace Phone
 {
-    public class XamlNotFoundException : FileNotFoundException
+    internal class XamlNotFoundException : FileNotFoundException
     {
         public XamlNotFoundException(string message) : base(message)
         {
@@ -293,7 +293,7 @@ namespace Phone
         {
             mTarget = target;
             mProperty = property;
-            mPath = markup.Argument ?? (markup.Values.TryGetValue("Path", out string path) ? path : null);
+            mPath = markup.Argument;
             if (markup.Values.TryGetValue("Source", out string source))
             {
                 mHasSource = true;

@@ -41,13 +41,13 @@ namespace Phone
             ComponentLoader.AppAssembly = app;
         }
 
-        public static new Device Current { get; private set; }
+        internal static new Device Current { get; private set; }
 
         internal PhoneApplicationFrame Frame { get; set; }
         internal List<DispatcherTimer> Timers { get; } = new List<DispatcherTimer>();
 
         // What happens between screens, a line each: a line break prints as \n.
-        public static void Print(string line)
+        internal static void Print(string line)
         {
             mOut.WriteLine(line.Replace("\r\n", "\n").Replace("\n", "\\n"));
         }

@@ -50,10 +50,10 @@ namespace Microsoft.Phone.Controls
                 Type type = global::Phone.ComponentLoader.ClassOf(new Uri(query < 0 ? text : text.Substring(0, query), UriKind.Relative));
                 page = (PhoneApplicationPage)Activator.CreateInstance(type);
             }
-            catch (global::Phone.XamlNotFoundException e)
+            catch (global::Phone.XamlNotFoundException)
             {
                 global::Phone.Device.Print("[navigation failed] " + text);
-                NavigationFailed?.Invoke(this, new NavigationFailedEventArgs(source, e));
+                NavigationFailed?.Invoke(this, new NavigationFailedEventArgs());
                 return;
             }
             catch (TargetInvocationException e)
@@ -94,32 +94,29 @@ namespace Microsoft.Phone.Controls
         private void Enter(PhoneApplicationPage page)
         {
             Content = page;
-            Navigated?.Invoke(this, new NavigationEventArgs(page, page.Source));
+            Navigated?.Invoke(this, new NavigationEventArgs(page.Source));
             page.RaiseLoaded();
         }
     }
 
     public class WebBrowser : Control
     {
-        public bool IsScriptEnabled { get; set; }
         public event EventHandler<NavigationEventArgs> Navigated;
 
         // Nothing is fetched: the browser arrives at the page at once.
         public void Navigate(Uri uri)
         {
-            Navigated?.Invoke(this, new NavigationEventArgs(null, uri));
+            Navigated?.Invoke(this, new NavigationEventArgs(uri));
         }
     }
 
     public class DateTimeValueChangedEventArgs : EventArgs
     {
-        public DateTimeValueChangedEventArgs(DateTime? oldDateTime, DateTime? newDateTime)
+        public DateTimeValueChangedEventArgs(DateTime? newDateTime)
         {
-            OldDateTime = oldDateTime;
             NewDateTime = newDateTime;
         }
 
-        public DateTime? OldDateTime { get; private set; }
         public DateTime? NewDateTime { get; private set; }
     }
 
@@ -136,9 +133,8 @@ namespace Microsoft.Phone.Controls
             {
                 if (mValue == value)
                     return;
-                DateTime? old = mValue;
                 mValue = value;
-                ValueChanged?.Invoke(this, new DateTimeValueChangedEventArgs(old, value));
+                ValueChanged?.Invoke(this, new DateTimeValueChangedEventArgs(value));
             }
         }
     }

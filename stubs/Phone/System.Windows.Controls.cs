@@ -83,16 +83,8 @@ namespace System.Windows.Controls
         }
     }
 
-    [ContentProperty("Content")]
-    public class UserControl : Control
+    public class UserControl : ContentControl
     {
-        public UIElement Content { get; set; }
-
-        internal override IEnumerable<FrameworkElement> VisualChildren()
-        {
-            if (Content is FrameworkElement element)
-                yield return element;
-        }
     }
 
     // Holds the XAML inside it and builds it anew for each item.
@@ -129,14 +121,6 @@ namespace System.Windows.Controls
 
     public class SelectionChangedEventArgs : RoutedEventArgs
     {
-        public SelectionChangedEventArgs(IList removedItems, IList addedItems)
-        {
-            RemovedItems = removedItems;
-            AddedItems = addedItems;
-        }
-
-        public IList RemovedItems { get; private set; }
-        public IList AddedItems { get; private set; }
     }
 
     public delegate void SelectionChangedEventHandler(object sender, SelectionChangedEventArgs e);
@@ -190,11 +174,9 @@ namespace System.Windows.Controls
             {
                 if (Equals(mSelectedItem, value) || (value != null && !Items().Contains(value)))
                     return;
-                object old = mSelectedItem;
                 mSelectedItem = value;
                 OnLocalPropertyChanged("SelectedItem");
-                SelectionChanged?.Invoke(this, new SelectionChangedEventArgs(
-                    old == null ? new object[0] : new[] { old }, value == null ? new object[0] : new[] { value }));
+                SelectionChanged?.Invoke(this, new SelectionChangedEventArgs());
             }
         }
 

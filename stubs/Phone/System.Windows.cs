@@ -253,13 +253,11 @@ namespace System.Windows.Navigation
 
     public class NavigationEventArgs : EventArgs
     {
-        public NavigationEventArgs(object content, Uri uri)
+        public NavigationEventArgs(Uri uri)
         {
-            Content = content;
             Uri = uri;
         }
 
-        public object Content { get; private set; }
         public Uri Uri { get; private set; }
     }
 
@@ -267,15 +265,6 @@ namespace System.Windows.Navigation
 
     public class NavigationFailedEventArgs : EventArgs
     {
-        public NavigationFailedEventArgs(Uri uri, Exception exception)
-        {
-            Uri = uri;
-            Exception = exception;
-        }
-
-        public Uri Uri { get; private set; }
-        public Exception Exception { get; private set; }
-        public bool Handled { get; set; }
     }
 
     public delegate void NavigationFailedEventHandler(object sender, NavigationFailedEventArgs e);
