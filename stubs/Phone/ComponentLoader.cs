@@ -47,11 +47,13 @@ namespace Phone
             new ComponentLoader(component, names).Fill(component, Read(uri));
         }
 
-        // The class that the XAML's x:Class names.
-        public static Type ClassOf(Uri uri)
+        // A new object of the class that the XAML's x:Class names; what its constructor throws
+        // comes through as it is.
+        public static object CreateClass(Uri uri)
         {
             string name = (string)Read(uri).Attribute(XName.Get("Class", Xaml));
-            return AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(name)).First(t => t != null);
+            Type type = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(name)).First(t => t != null);
+            return Activator.CreateInstance(type, BindingFlags.Instance | BindingFlags.Public | BindingFlags.DoNotWrapExceptions, null, null, null);
         }
 
         // "/Assembly;component/File.xaml" or "/File.xaml" in the app: the resource named File.xaml.
@@ -285,7 +287,6 @@ namespace Phone
         private readonly bool mHasSource;
         private readonly bool mTwoWay;
         private readonly string mFormat;
-        private INotifyPropertyChanged mListened;
         private object mCurrent;
         private bool mUpdating;
 
@@ -320,12 +321,11 @@ namespace Phone
                 : mProperty.Name == "DataContext" ? mTarget.Parent?.DataContext : mTarget.DataContext;
             if (source != mCurrent)
             {
-                if (mListened != null)
-                    mListened.PropertyChanged -= SourceChanged;
+                if (mCurrent is INotifyPropertyChanged old)
+                    old.PropertyChanged -= SourceChanged;
                 mCurrent = source;
-                mListened = source as INotifyPropertyChanged;
-                if (mListened != null)
-                    mListened.PropertyChanged += SourceChanged;
+                if (mCurrent is INotifyPropertyChanged current)
+                    current.PropertyChanged += SourceChanged;
             }
             UpdateTarget();
         }

@@ -7,7 +7,6 @@ using System.IO;
 using System.IO.IsolatedStorage;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
@@ -74,21 +73,12 @@ namespace Phone
         {
             OnUiThread(() =>
             {
-                Type appType = ComponentLoader.ClassOf(new Uri("/App.xaml", UriKind.Relative));
-                try
-                {
-                    mApp = (Application)Activator.CreateInstance(appType);
-                }
-                catch (TargetInvocationException e)
-                {
-                    ExceptionDispatchInfo.Capture(e.InnerException).Throw();
-                }
+                mApp = (Application)ComponentLoader.CreateClass(new Uri("/App.xaml", UriKind.Relative));
                 foreach (IApplicationService service in mApp.ApplicationLifetimeObjects.OfType<IApplicationService>())
                     service.StartService(new ApplicationServiceContext());
                 mService = mApp.ApplicationLifetimeObjects.OfType<PhoneApplicationService>().Single();
                 mService.RaiseLaunching();
-                string manifest = new StreamReader(ComponentLoader.AppAssembly.GetManifestResourceStream("WMAppManifest.xml")).ReadToEnd();
-                string page = System.Xml.Linq.XDocument.Parse(manifest).Descendants()
+                string page = ComponentLoader.Read(new Uri("/WMAppManifest.xml", UriKind.Relative)).Descendants()
                     .First(e => e.Name.LocalName == "DefaultTask").Attribute("NavigationPage").Value;
                 Frame.Show(new Uri("/" + page, UriKind.Relative));
             });

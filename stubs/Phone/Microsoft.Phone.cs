@@ -3,9 +3,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Reflection;
 using System.Runtime.CompilerServices;
-using System.Runtime.ExceptionServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;
@@ -47,19 +45,13 @@ namespace Microsoft.Phone.Controls
             PhoneApplicationPage page;
             try
             {
-                Type type = global::Phone.ComponentLoader.ClassOf(new Uri(query < 0 ? text : text.Substring(0, query), UriKind.Relative));
-                page = (PhoneApplicationPage)Activator.CreateInstance(type);
+                page = (PhoneApplicationPage)global::Phone.ComponentLoader.CreateClass(new Uri(query < 0 ? text : text.Substring(0, query), UriKind.Relative));
             }
             catch (global::Phone.XamlNotFoundException)
             {
                 global::Phone.Device.Print("[navigation failed] " + text);
                 NavigationFailed?.Invoke(this, new NavigationFailedEventArgs());
                 return;
-            }
-            catch (TargetInvocationException e)
-            {
-                ExceptionDispatchInfo.Capture(e.InnerException).Throw();
-                throw;
             }
 
             if (query >= 0)

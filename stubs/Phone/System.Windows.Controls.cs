@@ -188,7 +188,7 @@ namespace System.Windows.Controls
 
         internal List<object> Items()
         {
-            return mItemsSource == null ? new List<object>() : mItemsSource.Cast<object>().ToList();
+            return Containers.Select(container => container.Content).ToList();
         }
 
         internal override IEnumerable<FrameworkElement> VisualChildren()
@@ -204,7 +204,7 @@ namespace System.Windows.Controls
         private void BuildItems()
         {
             Containers.Clear();
-            foreach (object item in Items())
+            foreach (object item in mItemsSource?.Cast<object>() ?? new object[0])
             {
                 var container = new ListBoxItem { Content = item, Parent = this };
                 container.DataContext = item;
