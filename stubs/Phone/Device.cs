@@ -11,6 +11,7 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using System.Windows.Navigation;
 using System.Windows.Threading;
 using Microsoft.Devices.Sensors;
 using Microsoft.Phone.Controls;
@@ -278,6 +279,8 @@ namespace Phone
                         Close();
                     return true;
                 case "deactivate":
+                    // The page is left, then the app; coming back builds the page anew.
+                    page.OnNavigatedFrom(new NavigationEventArgs(null));
                     mService.RaiseDeactivated();
                     return true;
                 case "activate":

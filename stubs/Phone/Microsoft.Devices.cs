@@ -46,6 +46,11 @@ namespace Microsoft.Devices.Sensors
                 mStarted.Add(this);
         }
 
+        public void Stop()
+        {
+            mStarted.Remove(this);
+        }
+
         // The phone shaken hard from side to side: a reading every 20 ms, lying flat (Z = -1 g).
         internal static void Shake()
         {

@@ -18,6 +18,14 @@ namespace Microsoft.Phone.Controls
         public NavigationService NavigationService { get; internal set; }
         public NavigationContext NavigationContext { get; internal set; } = new NavigationContext();
         internal Uri Source { get; set; }
+
+        protected internal virtual void OnNavigatedTo(NavigationEventArgs e)
+        {
+        }
+
+        protected internal virtual void OnNavigatedFrom(NavigationEventArgs e)
+        {
+        }
     }
 
     public class PhoneApplicationFrame : ContentControl
@@ -85,8 +93,10 @@ namespace Microsoft.Phone.Controls
 
         private void Enter(PhoneApplicationPage page)
         {
+            (Content as PhoneApplicationPage)?.OnNavigatedFrom(new NavigationEventArgs(page.Source));
             Content = page;
             Navigated?.Invoke(this, new NavigationEventArgs(page.Source));
+            page.OnNavigatedTo(new NavigationEventArgs(page.Source));
             page.RaiseLoaded();
         }
     }

@@ -219,7 +219,7 @@ namespace System.Windows.Controls
 
     public class MediaElement : FrameworkElement
     {
-        private long mSourceLength;
+        private Stream mSource;
 
         public bool AutoPlay { get; set; } = true;
         public TimeSpan Position { get; set; }
@@ -227,12 +227,26 @@ namespace System.Windows.Controls
 
         public void SetSource(Stream stream)
         {
-            mSourceLength = stream.Length;
+            mSource = stream;
         }
 
+        // As on the phone, the source is read after Play returns; a closed one fails to play.
         public void Play()
         {
-            Phone.Device.Print("[sound] " + mSourceLength + " bytes");
+            Stream source = mSource;
+            Phone.Device.Current.Post(() =>
+            {
+                try
+                {
+                    var sound = new MemoryStream();
+                    source.CopyTo(sound);
+                    Phone.Device.Print("[sound] " + sound.Length + " bytes");
+                }
+                catch (ObjectDisposedException)
+                {
+                    Phone.Device.Print("[sound] failed: the source is closed");
+                }
+            });
         }
 
         public void Stop()

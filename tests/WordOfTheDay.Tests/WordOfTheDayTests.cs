@@ -4,6 +4,7 @@ using System.IO;
 using System.IO.IsolatedStorage;
 using System.Linq;
 using System.Text.RegularExpressions;
+using Microsoft.Phone.Controls;
 using SoldaVan.WordOfTheDay.Model;
 using WordOfTheDay.ViewModel;
 using Xunit;
@@ -66,6 +67,13 @@ namespace WordOfTheDay.Tests
                 PhoneSession.AssertShows(phone.Send("date 2020-02-29"), leapDay);
                 string output = phone.Send("date " + Today.AddDays(3).ToString("yyyy-MM-dd"));
                 Assert.Contains("txblWord: " + Words.For(leapDay).Word, output);
+
+                // A second day picked before the first one's word arrives: each word keeps its day.
+                var picker = (DatePicker)((PhoneApplicationPage)phone.Device.Frame.Content).FindName("dpkDisplayDate");
+                phone.Device.Post(() => picker.Value = new DateTime(2021, 3, 2));
+                PhoneSession.AssertShows(phone.Send("date 2021-03-01"), new DateTime(2021, 3, 2));
+                PhoneSession.AssertShows(phone.Send("date 2021-03-01"), new DateTime(2021, 3, 1));
+                PhoneSession.AssertShows(phone.Send("date 2021-03-02"), new DateTime(2021, 3, 2));
             }
         }
 
@@ -102,6 +110,15 @@ namespace WordOfTheDay.Tests
                 using (IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication())
                 using (Stream file = store.OpenFile("audio/" + Path.GetFileName(ViewModelLocator.MainStatic.CurrentWordAudioFileURL), FileMode.Open))
                     Assert.Equal(64, file.Length);
+
+                // Another day picked while it downloads: the sound is still kept under its own name.
+                string audio = "audio/" + Words.For(Today.AddDays(-1)).Word + ".mp3";
+                phone.Send("tap previous");
+                var picker = (DatePicker)((PhoneApplicationPage)phone.Device.Frame.Content).FindName("dpkDisplayDate");
+                phone.Device.Post(() => picker.Value = Today.AddDays(-2).Date);
+                Assert.Contains("[sound] 64 bytes", phone.Send("tap play"));
+                using (IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication())
+                    Assert.True(store.FileExists(audio));
             }
         }
 

@@ -8,6 +8,7 @@ using System.Net;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using System.Windows.Navigation;
 using System.Reflection;
 
 using Microsoft.Devices;
@@ -78,6 +79,19 @@ namespace WordOfTheDay
         #endregion
 
         #region UI events
+
+        // A page out of sight does not react to shakes: the detector runs only while it is shown.
+        protected override void OnNavigatedTo(NavigationEventArgs e)
+        {
+            base.OnNavigatedTo(e);
+            ShakeDetectorObject.Start();
+        }
+
+        protected override void OnNavigatedFrom(NavigationEventArgs e)
+        {
+            ShakeDetectorObject.Stop();
+            base.OnNavigatedFrom(e);
+        }
 
         /// <summary>
         /// The indices follow the app bar order in the XAML: previous, today, save, next. Today and
@@ -291,15 +305,20 @@ namespace WordOfTheDay
                 {
                     if (isoStore.FileExists(fileName))
                     {
+                        // The media element reads its source while it plays, after the file is
+                        // closed, so it is given a copy in memory.
+                        MemoryStream sound = new MemoryStream();
                         using (IsolatedStorageFileStream stream = isoStore.OpenFile(fileName, System.IO.FileMode.Open, FileAccess.Read))
                         {
+                            stream.CopyTo(sound);
+                            sound.Position = 0;
                             // AutoPlay is turned on here because Loaded turns it off, which keeps
                             // the player from starting on its own without a tap.
                             mediaSound.AutoPlay = true;
                             // Stops the current sound before swapping the source, so repeated taps
                             // restart the audio from the beginning.
                             mediaSound.Stop();
-                            mediaSound.SetSource(stream);
+                            mediaSound.SetSource(sound);
                             mediaSound.Position = TimeSpan.FromSeconds(0);
                             mediaSound.Volume = 20;
                             mediaSound.Play();

@@ -11,10 +11,6 @@ namespace WordOfTheDay
     /// </summary>
     public class ShakeDetector
     {
-        // Pages left in the back stack keep their detectors, so only the one started last raises
-        // shakes.
-        private static ShakeDetector _activeDetector;
-
         private Accelerometer _accelerometer = new Accelerometer();
         private AccelerometerReadingEventArgs _lastReading;
         private DateTimeOffset _lastJolt;
@@ -29,13 +25,17 @@ namespace WordOfTheDay
 
         public void Start()
         {
-            _activeDetector = this;
             _accelerometer.Start();
+        }
+
+        public void Stop()
+        {
+            _accelerometer.Stop();
         }
 
         private void Accelerometer_ReadingChanged(object sender, AccelerometerReadingEventArgs e)
         {
-            if (_lastReading != null && _activeDetector == this)
+            if (_lastReading != null)
             {
                 double change = Math.Abs(e.X - _lastReading.X) + Math.Abs(e.Y - _lastReading.Y) + Math.Abs(e.Z - _lastReading.Z);
                 if (change > Constants.SHAKE_THRESHOLD)

@@ -372,8 +372,9 @@ namespace WordOfTheDay.ViewModel
                 System.Net.WebClient webClient = new System.Net.WebClient();
 
                 webClient.OpenReadCompleted += new OpenReadCompletedEventHandler(AudioReadCompleted);
-                // RelativeOrAbsolute accepts any URL string stored with the word.
-                webClient.OpenReadAsync(new Uri(mCurrentWord.AudioFileURL, UriKind.RelativeOrAbsolute));
+                // RelativeOrAbsolute accepts any URL string stored with the word. The URL goes with
+                // the request, as the user may pick another day before it is answered.
+                webClient.OpenReadAsync(new Uri(mCurrentWord.AudioFileURL, UriKind.RelativeOrAbsolute), mCurrentWord.AudioFileURL);
             }
             catch
             {
@@ -393,7 +394,7 @@ namespace WordOfTheDay.ViewModel
                 {
                     // The file keeps the name of the last URL segment, so two URLs ending in the
                     // same file name share one cached file.
-                    string stream_path = System.IO.Path.Combine("audio", System.IO.Path.GetFileName(mCurrentWord.AudioFileURL));
+                    string stream_path = System.IO.Path.Combine("audio", System.IO.Path.GetFileName((string)e.UserState));
 
                     using (IsolatedStorageFile file = IsolatedStorageFile.GetUserStoreForApplication())
                     {
@@ -498,8 +499,9 @@ namespace WordOfTheDay.ViewModel
                 System.Net.WebClient webClient = new System.Net.WebClient();
                 webClient.DownloadStringCompleted += HttpJSONContentCompleted;
                 // The result arrives in HttpJSONContentCompleted, which turns the progress bar off
-                // in every branch.
-                webClient.DownloadStringAsync(new Uri(uri));
+                // in every branch. The date goes with the request, as the user may pick another
+                // day before it is answered.
+                webClient.DownloadStringAsync(new Uri(uri), displayDate);
             }
             catch
             {
@@ -532,10 +534,11 @@ namespace WordOfTheDay.ViewModel
                     WordModel wordModel = JsonConvert.DeserializeObject<WordModel>(result);
 
                     // Save to dictionary (if it's not found)
-                    string key = (mCurrentDisplayDate.Year * 10000 + mCurrentDisplayDate.Month * 100 + mCurrentDisplayDate.Day).ToString();
+                    DateTime requestedDate = (DateTime)e.UserState;
+                    string key = (requestedDate.Year * 10000 + requestedDate.Month * 100 + requestedDate.Day).ToString();
 
                     mCurrentWord = new WordModel_old();
-                    mCurrentWord.Date = mCurrentDisplayDate;
+                    mCurrentWord.Date = requestedDate;
                     mCurrentWord.Word = wordModel.Word;
                     mCurrentWord.Pronunciation = wordModel.Pronunciation;
                     mCurrentWord.PartOfSpeech = wordModel.PartOfSpeech;
@@ -574,8 +577,12 @@ namespace WordOfTheDay.ViewModel
                     // Save each page to local isolated cache
                     GeneralController.SaveWordToLocalCache(mCurrentWord, false);
                     
-                    // Update the content card
-                    UpdateContent();
+                    // Update the content card, unless the user has moved to another day: that
+                    // day's word stays current (none yet while it still loads).
+                    if (requestedDate.Date == mCurrentDisplayDate.Date)
+                        UpdateContent();
+                    else
+                        mWords.TryGetValue(SoldaVan.WordOfTheDay.Common.Helpers.GetKeyForDate(mCurrentDisplayDate), out mCurrentWord);
                 }
                 catch
                 {
