@@ -3,6 +3,7 @@ using System.IO;
 using System.IO.IsolatedStorage;
 using System.Net;
 using System.Net.Sockets;
+using Microsoft.Phone.Controls;
 using Microsoft.Phone.Marketplace;
 using Phone;
 using SoldaVan.WordOfTheDay.Common;
@@ -54,6 +55,13 @@ namespace WordOfTheDay.Tests
             int start = Screen.GetStringBuilder().Length;
             Device.Commands(lines);
             return Screen.ToString().Substring(start);
+        }
+
+        // A day picked on the page shown, right after the next command and before its answers.
+        public void PickWhileLoading(DateTime day)
+        {
+            var picker = (DatePicker)((PhoneApplicationPage)Device.Frame.Content).FindName("dpkDisplayDate");
+            Device.Post(() => picker.Value = day);
         }
 
         // The screen printed last.

@@ -4,7 +4,6 @@ using System.IO;
 using System.IO.IsolatedStorage;
 using System.Linq;
 using System.Text.RegularExpressions;
-using Microsoft.Phone.Controls;
 using SoldaVan.WordOfTheDay.Model;
 using WordOfTheDay.ViewModel;
 using Xunit;
@@ -69,8 +68,7 @@ namespace WordOfTheDay.Tests
                 Assert.Contains("txblWord: " + Words.For(leapDay).Word, output);
 
                 // A second day picked before the first one's word arrives: each word keeps its day.
-                var picker = (DatePicker)((PhoneApplicationPage)phone.Device.Frame.Content).FindName("dpkDisplayDate");
-                phone.Device.Post(() => picker.Value = new DateTime(2021, 3, 2));
+                phone.PickWhileLoading(new DateTime(2021, 3, 2));
                 PhoneSession.AssertShows(phone.Send("date 2021-03-01"), new DateTime(2021, 3, 2));
                 PhoneSession.AssertShows(phone.Send("date 2021-03-01"), new DateTime(2021, 3, 1));
                 PhoneSession.AssertShows(phone.Send("date 2021-03-02"), new DateTime(2021, 3, 2));
@@ -114,8 +112,7 @@ namespace WordOfTheDay.Tests
                 // Another day picked while it downloads: the sound is still kept under its own name.
                 string audio = "audio/" + Words.For(Today.AddDays(-1)).Word + ".mp3";
                 phone.Send("tap previous");
-                var picker = (DatePicker)((PhoneApplicationPage)phone.Device.Frame.Content).FindName("dpkDisplayDate");
-                phone.Device.Post(() => picker.Value = Today.AddDays(-2).Date);
+                phone.PickWhileLoading(Today.AddDays(-2).Date);
                 Assert.Contains("[sound] 64 bytes", phone.Send("tap play"));
                 using (IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication())
                     Assert.True(store.FileExists(audio));
