@@ -21,6 +21,7 @@ using Facebook;
 
 using WordOfTheDay.ViewModel;
 using SoldaVan.WordOfTheDay.Logic;
+using SoldaVan.WordOfTheDay.Common;
 
 namespace WordOfTheDay
 {
@@ -59,7 +60,7 @@ namespace WordOfTheDay
 
             // This is the number of whole days from the fixed first date to today. It sets the
             // range of random dates that a shake can pick.
-            TimeSpan diff = DateTime.Now.Date - DateTime.ParseExact("19990503", "yyyyMMdd", CultureInfo.InvariantCulture);
+            TimeSpan diff = DateTime.Now.Date - DateTime.ParseExact(Constants.API_MINIMUM_DATE, Constants.API_MINIMUM_DATE_FORMAT, CultureInfo.InvariantCulture);
             NumberOfDaysAvailable = diff.Days;
 
             ShakeDetectorObject = new ShakeDetector();
@@ -174,7 +175,7 @@ namespace WordOfTheDay
                 return;
 
             //Vibrate
-            vibrate.Start(TimeSpan.FromMilliseconds(20));
+            vibrate.Start(TimeSpan.FromMilliseconds(Constants.VIBRATE_TIMESPAN));
 
             DisplayDate = DisplayDate.AddDays(-1);
             IsWordPostedToFB = false;
@@ -188,7 +189,7 @@ namespace WordOfTheDay
                 return;
 
             //Vibrate
-            vibrate.Start(TimeSpan.FromMilliseconds(20));
+            vibrate.Start(TimeSpan.FromMilliseconds(Constants.VIBRATE_TIMESPAN));
 
             DateTime nextDate = DisplayDate.AddDays(1);
 
@@ -207,7 +208,7 @@ namespace WordOfTheDay
                 return;
 
             //Vibrate
-            vibrate.Start(TimeSpan.FromMilliseconds(20));
+            vibrate.Start(TimeSpan.FromMilliseconds(Constants.VIBRATE_TIMESPAN));
 
             DisplayDate = DateTime.Now;
             IsWordPostedToFB = false;
@@ -232,7 +233,7 @@ namespace WordOfTheDay
                 return;
 
             //Vibrate
-            vibrate.Start(TimeSpan.FromMilliseconds(20));
+            vibrate.Start(TimeSpan.FromMilliseconds(Constants.VIBRATE_TIMESPAN));
 
             // Trial users get an offer to buy the full version instead of saving.
             if (App.IsTrial)
@@ -341,7 +342,7 @@ namespace WordOfTheDay
             var ix = m.X;
             // A horizontal drag shorter than 150 pixels is ignored. A drag to the right (positive
             // X) goes back one day and a drag to the left goes forward.
-            if (Math.Abs(ix) > 150)
+            if (Math.Abs(ix) > Constants.GESTURE_THRESHOLD)
             {
 
                 var nextDate = DisplayDate.AddDays(ix > 0 ? -1 : 1);

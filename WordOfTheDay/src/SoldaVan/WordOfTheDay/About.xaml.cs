@@ -5,6 +5,7 @@ using Microsoft.Devices;
 using Microsoft.Phone.Controls;
 using Microsoft.Phone.Shell;
 using Microsoft.Phone.Tasks;
+using SoldaVan.WordOfTheDay.Common;
 
 namespace SoldaVan.WordOfTheDay
 {
@@ -32,7 +33,7 @@ namespace SoldaVan.WordOfTheDay
         private void appbarClose_Click(object sender, EventArgs e)
         {
             // A 20 ms pulse as tap feedback.
-            vibrate.Start(TimeSpan.FromMilliseconds(20));
+            vibrate.Start(TimeSpan.FromMilliseconds(Constants.VIBRATE_TIMESPAN));
             // Navigate pushes a new MainPage entry rather than going back; filename is left empty.
             NavigationService.Navigate(new Uri(string.Format("/WordOfTheDay;component/MainPage.xaml?filename={0}", string.Empty), UriKind.Relative));
         }

@@ -6,6 +6,7 @@ using Microsoft.Devices;
 using Microsoft.Phone.Controls;
 using WordOfTheDay.ViewModel;
 using SoldaVan.WordOfTheDay.Model;
+using SoldaVan.WordOfTheDay.Common;
 
 namespace SoldaVan.WordOfTheDay
 {
@@ -63,7 +64,7 @@ namespace SoldaVan.WordOfTheDay
 
         private void appbarClose_Click(object sender, EventArgs e)
         {
-            vibrate.Start(TimeSpan.FromMilliseconds(20));
+            vibrate.Start(TimeSpan.FromMilliseconds(Constants.VIBRATE_TIMESPAN));
             NavigationService.Navigate(new Uri(string.Format("/WordOfTheDay;component/MainPage.xaml?filename={0}", string.Empty), UriKind.Relative));
         }
     }
