@@ -34,7 +34,7 @@ namespace SoldaVan.WordOfTheDay.Common
         public const string PHP_SUBSCRIBE_FORMAT = @"http://wotd.example/subscribe.php?DeviceId={0}&ChannelURI={1}&Timezone={2}&AppVersion={3}";
 
         public const string FB_LOGO = @"http://wotd.example/WordOfTheDay_Logo.png";
-        public const string WOTD_MARKWTPLACE_LINK = @"http://www.windowsphone.com/en-IE/apps/00000000-0000-0000-0000-000000000000";
+        public const string WOTD_MARKETPLACE_LINK = @"http://www.windowsphone.com/en-IE/apps/00000000-0000-0000-0000-000000000000";
 
         public const string STATE_CURRENT_DATE = "WOTD_CurrentDate";
         public const string FILE_MISSING = "[Missing file]";

@@ -117,13 +117,13 @@ namespace WordOfTheDay
             Random r = new Random();
             // Random.Next excludes the upper bound, so the offset ranges from 0 (today) to
             // NumberOfDaysAvailable - 1 days back.
-            int daysToSubstract = r.Next(0, NumberOfDaysAvailable);
+            int daysToSubtract = r.Next(0, NumberOfDaysAvailable);
 
             // Page state and content are touched only through the dispatcher, so the reload runs
             // on the UI thread whatever thread raised the shake.
             this.Dispatcher.BeginInvoke(() =>
             {
-                DisplayDate = DateTime.Now.AddDays(0 - daysToSubstract);
+                DisplayDate = DateTime.Now.AddDays(0 - daysToSubtract);
                 IsWordPostedToFB = false;
                 LoadContent();
             }
@@ -490,8 +490,8 @@ namespace WordOfTheDay
                 string clientVersion = string.Empty;
                 try
                 {
-                    string asl = Assembly.GetExecutingAssembly().FullName.Split('=')[1];
-                    clientVersion = asl.Split(',')[0];
+                    string versionAndCulture = Assembly.GetExecutingAssembly().FullName.Split('=')[1];
+                    clientVersion = versionAndCulture.Split(',')[0];
                 }
                 catch
                 {

@@ -44,7 +44,7 @@ namespace SoldaVan.WordOfTheDay
                 ListBoxItem listBoxItem = lstFavorites.ItemContainerGenerator.ContainerFromItem(menuItem.DataContext) as ListBoxItem;
                 if (listBoxItem != null)
                 {
-                    ViewModelLocator.FavoritesStatic.DeteleFavorite(listBoxItem.Content);
+                    ViewModelLocator.FavoritesStatic.DeleteFavorite(listBoxItem.Content);
                     lstFavorites.SelectedIndex = -1;
                 }
             }

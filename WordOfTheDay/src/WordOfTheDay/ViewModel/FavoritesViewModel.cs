@@ -65,7 +65,7 @@ namespace WordOfTheDay.ViewModel
             Favorites = GeneralController.RetrieveFavorites();
         }
 
-        public void DeteleFavorite(object favorite)
+        public void DeleteFavorite(object favorite)
         {
             if (favorite is FavoriteModel)
             {
