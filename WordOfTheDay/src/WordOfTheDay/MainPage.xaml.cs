@@ -309,7 +309,7 @@ namespace WordOfTheDay
                         // The media element reads its source while it plays, after the file is
                         // closed, so it is given a copy in memory.
                         MemoryStream sound = new MemoryStream();
-                        using (IsolatedStorageFileStream stream = isoStore.OpenFile(fileName, System.IO.FileMode.Open, FileAccess.Read))
+                        using (IsolatedStorageFileStream stream = isoStore.OpenFile(fileName, FileMode.Open, FileAccess.Read))
                         {
                             stream.CopyTo(sound);
                             sound.Position = 0;
@@ -338,8 +338,7 @@ namespace WordOfTheDay
             if (ViewModelLocator.MainStatic.IsProgressBarIndeterminate)
                 return;
 
-            var m = e.TotalManipulation.Translation;
-            var ix = m.X;
+            var ix = e.TotalManipulation.Translation.X;
             // A horizontal drag shorter than 150 pixels is ignored. A drag to the right (positive
             // X) goes back one day and a drag to the left goes forward.
             if (Math.Abs(ix) > Constants.GESTURE_THRESHOLD)

@@ -314,7 +314,7 @@ namespace WordOfTheDay.ViewModel
             ClearCurrentInfo();
 
             // Check in-memory dictionary
-            string key = SoldaVan.WordOfTheDay.Common.Helpers.GetKeyForDate(mCurrentDisplayDate);
+            string key = Helpers.GetKeyForDate(mCurrentDisplayDate);
 
             // TryGetValue sets mCurrentWord to null on a miss, so the cache and download paths
             // below start from null.
@@ -369,7 +369,7 @@ namespace WordOfTheDay.ViewModel
                 // AudioReadCompleted.
                 audioReady = audioReadyCallback;
 
-                System.Net.WebClient webClient = new System.Net.WebClient();
+                WebClient webClient = new WebClient();
 
                 webClient.OpenReadCompleted += new OpenReadCompletedEventHandler(AudioReadCompleted);
                 // RelativeOrAbsolute accepts any URL string stored with the word. The URL goes with
@@ -394,7 +394,7 @@ namespace WordOfTheDay.ViewModel
                 {
                     // The file keeps the name of the last URL segment, so two URLs ending in the
                     // same file name share one cached file.
-                    string stream_path = System.IO.Path.Combine("audio", System.IO.Path.GetFileName((string)e.UserState));
+                    string stream_path = Path.Combine("audio", Path.GetFileName((string)e.UserState));
 
                     using (IsolatedStorageFile file = IsolatedStorageFile.GetUserStoreForApplication())
                     {
@@ -496,7 +496,7 @@ namespace WordOfTheDay.ViewModel
                     displayDate.Year, displayDate.Month, displayDate.Day);
 
                 // Start loading process
-                System.Net.WebClient webClient = new System.Net.WebClient();
+                WebClient webClient = new WebClient();
                 webClient.DownloadStringCompleted += HttpJSONContentCompleted;
                 // The result arrives in HttpJSONContentCompleted, which turns the progress bar off
                 // in every branch. The date goes with the request, as the user may pick another
@@ -582,7 +582,7 @@ namespace WordOfTheDay.ViewModel
                     if (requestedDate.Date == mCurrentDisplayDate.Date)
                         UpdateContent();
                     else
-                        mWords.TryGetValue(SoldaVan.WordOfTheDay.Common.Helpers.GetKeyForDate(mCurrentDisplayDate), out mCurrentWord);
+                        mWords.TryGetValue(Helpers.GetKeyForDate(mCurrentDisplayDate), out mCurrentWord);
                 }
                 catch
                 {
